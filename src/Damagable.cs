@@ -240,6 +240,14 @@ public class Damagable : NetworkBehaviour
             {
                 GetComponent<TestEnemyRanged>().stuned = true;
             }
+            else if (GetComponent<Enemy>() != null)
+            {
+                GetComponent<Enemy>().stuned = true;
+            }
+            else if (GetComponent<EnemyRanged>() != null)
+            {
+                GetComponent<EnemyRanged>().stuned = true;
+            }
         }
         else
         {
@@ -252,6 +260,14 @@ public class Damagable : NetworkBehaviour
             else if (GetComponent<TestEnemyRanged>() != null)
             {
                 GetComponent<TestEnemyRanged>().stuned = false;
+            }
+            else if (GetComponent<Enemy>() != null)
+            {
+                GetComponent<Enemy>().stuned = false;
+            }
+            else if (GetComponent<EnemyRanged>() != null)
+            {
+                GetComponent<EnemyRanged>().stuned = false;
             }
         }
     }

@@ -74,6 +74,7 @@ public class TestEnemyAi : NetworkBehaviour
         if (closest == null)
         {
             rb.velocity = Vector2.zero;
+            gameObject.GetComponent<Pathfinding.AIDestinationSetter>().target = null;
             return;
         }
 

@@ -83,6 +83,7 @@ public class TestEnemyRanged : NetworkBehaviour
         if (closest == null) // se for null o inimigo fica parado
         {
             rb.velocity = Vector2.zero;
+            gameObject.GetComponent<Pathfinding.AIDestinationSetter>().target = null;
             return;
         }
 

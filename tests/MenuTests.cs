@@ -1,0 +1,83 @@
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class MenuTests
+{
+    static string Scene => SceneManager.GetActiveScene().name;
+
+    [Fact]
+    public void BootLoadsTheMainMenuWithTheConnectingPanelHidden()
+    {
+        Boot();
+        Assert.Equal("Boot", Scene);
+        Do("run 2");
+        Assert.Equal("MainMenu", Scene);
+        Assert.Null(GameObject.Find("Connecting"));
+    }
+
+    [Fact]
+    public void CreateHostsTheGameAndSpawnsTheOwnedPlayerWithFullBars()
+    {
+        Boot();
+        Do("run 3", "create", "run 1");
+        Assert.Equal("SampleScene", Scene);
+        Do("run 1");
+        Assert.Null(GameObject.Find("Menu"));
+        Assert.True(NetworkManager.Singleton.IsHost);
+        Assert.Null(Me);
+        Do("run 6");
+        Assert.Equal(Vector2.zero, Where(Me));
+        Assert.Equal(100, Find<Slider>("PlayerHealthBar").value);
+        Assert.Equal(100, Find<Slider>("PlayerChargeBar").value);
+    }
+
+    [Fact]
+    public void JoinWithNoHostFailsAndCreateWaitsForIt()
+    {
+        Boot();
+        Do("run 3", "ip localhost");
+        Assert.Equal("localhost", NetworkManager.Singleton.GetComponent<UnityTransport>().ConnectionData.Address);
+        Do("join");
+        Assert.NotNull(GameObject.Find("Connecting"));
+        Assert.True(NetworkManager.Singleton.IsClient);
+        Do("create", "run 1");
+        Assert.Equal("MainMenu", Scene);
+        Do("run 1");
+        Assert.Null(GameObject.Find("Connecting"));
+        Assert.False(NetworkManager.Singleton.IsListening);
+        Do("create", "run 1");
+        Assert.Equal("SampleScene", Scene);
+    }
+
+    [Fact]
+    public void ExitQuitsFromTheMainMenuAndFromTheGame()
+    {
+        Boot();
+        int quits = 0;
+        Application.quitting += () => quits++;
+        Do("run 3", "exit");
+        Assert.Equal(1, quits);
+        Do("create", "run 2", "exit");
+        Assert.Equal(2, quits);
+    }
+
+    [Fact]
+    public void EscapeMenuShowsChecksAndDisconnects()
+    {
+        Host();
+        Do("press escape");
+        Assert.NotNull(GameObject.Find("Menu"));
+        Do("press escape");
+        Assert.Null(GameObject.Find("Menu"));
+        Do("check");
+        Assert.Contains("Check", Log);
+        Do("disconnect", "run 1");
+        Assert.Equal("MainMenu", Scene);
+        Assert.False(NetworkManager.Singleton.IsListening);
+    }
+}
