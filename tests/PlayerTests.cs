@@ -59,6 +59,7 @@ public class PlayerTests
         Assert.Equal(90, Me.currentCharge, 1);
         Do("run 23");
         Assert.Equal(90, Me.currentCharge, 1);
+        Assert.Equal(90, Find<Slider>("PlayerChargeBar").value, 1);
         Do("run 25");
         Assert.Equal(95, Me.currentCharge, 0);
         Me.rechargeRateBoost = 2;
@@ -66,7 +67,6 @@ public class PlayerTests
         Assert.Equal(100, Me.currentCharge, 0);
         Do("run 50");
         Assert.Equal(Me.maxCharge, Me.currentCharge, 0);
-        Assert.Equal(Me.currentCharge, Find<Slider>("PlayerChargeBar").value, 1);
     }
 
     [Fact]
