@@ -39,11 +39,13 @@ static class Play
         return Find<GameLogic>("GameLogic");
     }
 
-    // Into the teleport zone: the game starts and the player stands in the arena.
-    public static GameLogic Arena()
+    // Takes the class, if any, then steps into the teleport zone: the game starts and the player stands in the arena.
+    public static GameLogic Arena(string className = null)
     {
         var game = Host();
-        Do("hold s", "run 20", "release s");
+        if (className != null) Become(className);
+        WalkTo(0, -2.5f);
+        Do("hold s", "run 10", "release s");
         return game;
     }
 
