@@ -92,4 +92,48 @@ public class PlayerTests
         Assert.True(upgrade == null);
         Assert.Equal(before + 0.25f, Me.damageBoost + Me.speedBoost + Me.resistBoost + Me.rechargeRateBoost, 3);
     }
+
+    [Fact]
+    public void DamageIsResistedOncePerInvulnerabilityAndDeathLeavesASpectatorUntilR()
+    {
+        Host();
+        Become("Knight");
+        var health = Me.GetComponent<PlayerDamagable>();
+        health.DamageServerRpc(14);
+        health.DamageServerRpc(14);
+        Assert.Equal(90, health.health, 3);
+        Do("run 21");
+        health.DamageServerRpc(14);
+        Assert.Equal(80, health.health, 3);
+        Vector2 body = Where(Me);
+        Do("run 21");
+        health.DamageServerRpc(1000);
+        Do("run 2");
+        Assert.Null(Me);
+        var spectator = Assert.Single(Object.FindObjectsOfType<SpectatorScript>());
+        Assert.Same(spectator.gameObject, Find<CameraScript>("Main Camera").target);
+        Assert.Null(GameObject.Find("Hud"));
+        Do("hold d", "run 10", "release d");
+        Assert.InRange(spectator.transform.position.x, body.x + 1.5f, body.x + 2);
+        Do("press r", "run 2");
+        Assert.Equal(Vector2.zero, Where(Me));
+        Assert.Equal(100, Me.GetComponent<PlayerDamagable>().health);
+        Assert.NotNull(GameObject.Find("Hud"));
+        Assert.Same(Me.gameObject, Find<CameraScript>("Main Camera").target);
+    }
+
+    [Fact]
+    public void ATeammateShowsItsHealthOnTheNextFreeBarUntilItIsGone()
+    {
+        var game = Host();
+        var mate = Object.Instantiate(game.playerPrefab, new Vector3(2, 0), Quaternion.identity);
+        mate.GetComponent<NetworkObject>().SpawnWithOwnership(1);
+        Do("run 25");
+        Assert.Equal(new[] { true, false, false }, game.hudList.Select(bar => bar.activeSelf));
+        mate.GetComponent<PlayerDamagable>().DamageServerRpc(30);
+        Assert.Equal(70, game.hudList[0].GetComponent<Slider>().value);
+        Object.Destroy(mate);
+        Do("run 1");
+        Assert.False(game.hudList[0].activeSelf);
+    }
 }
