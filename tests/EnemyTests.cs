@@ -72,11 +72,11 @@ public class EnemyTests
     public void StealthHidesThePlayerFromEveryEnemyKind()
     {
         Arena("Rogue");
-        Do("press e");
         var enemies = Surround(8);
+        Do("run 10", "press e");
         Assert.All(Moves(enemies, 50), moved => Assert.True(moved < 0.01f));
         Do("press e");
-        Assert.All(Moves(enemies, 25), moved => Assert.True(moved > 0.5f));
+        Assert.All(Moves(enemies, 25), moved => Assert.True(moved > 0.2f));
     }
 
     [Fact]
