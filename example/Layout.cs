@@ -126,7 +126,7 @@ public static class Layout
         foreach (var parameter in new[] { "IsAttacking", "daggerAttacking" })
             anim.clips.Add(new Animator.Clip { parameter = parameter, length = 0.16f, target = sword, field = "active" });
         Add<OwnerNetworkAnimator>(weaponParent);
-        var wp = Add<WeaponParent>(weaponParent, "sword", weapon);
+        var wp = Add<WeaponParent>(weaponParent);
         Add<KnightClass>(weaponParent, "anim", anim, "shield", shield, "knight", Blank<Sprite>("knight"), "knifeTexture", Blank<Sprite>("sword")).enabled = false;
         Add<RangerClass>(weaponParent, "bullet", Engine.Prefab(bullet), "aoeZone", Engine.Prefab(zone), "ranger", Blank<Sprite>("ranger"), "rifleTexture", Blank<Sprite>("rifle")).enabled = false;
         Add<WizardClass>(weaponParent, "fireball", Engine.Prefab(fireball), "lightningWall", Engine.Prefab(lightningWall), "specialDamage", 30f,
@@ -136,7 +136,7 @@ public static class Layout
         Add<PlayerMovement>(player, "weaponParent", weaponParent);
         Add<PlayerDamagable>(player);
 
-        GameObject Enemy(string name, float health)
+        GameObject EnemyPrefab(string name, float health)
         {
             var e = Make(name, Enemies);
             e.tag = "Damagable";
@@ -149,18 +149,17 @@ public static class Layout
             Add<Damagable>(e, "maxHealth", health, "drops", new[] { heal, blood }, "slider", bar, "stunSlider", Bar("StunBar", e.transform, 1f, false));
             return Engine.Prefab(e);
         }
-        var rb = "rb";
-        var enemy = Enemy("enemy", 100);
-        Add<TestEnemyAi>(enemy, rb, enemy.GetComponent<Rigidbody2D>());
+        var enemy = EnemyPrefab("enemy", 100);
+        Add<TestEnemyAi>(enemy, "rb", enemy.GetComponent<Rigidbody2D>());
         Add<AIPath>(enemy);
         Add<AIDestinationSetter>(enemy);
-        var bigEnemy = Enemy("bigEnemy", 200);
-        Add<Enemy>(bigEnemy, rb, bigEnemy.GetComponent<Rigidbody2D>(), "speed", 2f);
-        var smallEnemy = Enemy("smallEnemy", 50);
-        Add<EnemyRanged>(smallEnemy, rb, smallEnemy.GetComponent<Rigidbody2D>(), "minShootDist", 3f, "maxShootDist", 6f, "bullet", enemyBullet);
-        var rangedEnemy = Enemy("rangedEnemy", 80);
-        Add<TestEnemyRanged>(rangedEnemy, rb, rangedEnemy.GetComponent<Rigidbody2D>(), "layerMask", (LayerMask)(1 << Walls),
-            "minShootDist", 3f, "maxShootDist", 7f, "bullet", Engine.Prefab(enemyBullet));
+        var bigEnemy = EnemyPrefab("bigEnemy", 200);
+        Add<Enemy>(bigEnemy, "rb", bigEnemy.GetComponent<Rigidbody2D>(), "speed", 2f);
+        var smallEnemy = EnemyPrefab("smallEnemy", 50);
+        Add<EnemyRanged>(smallEnemy, "rb", smallEnemy.GetComponent<Rigidbody2D>(), "minShootDist", 3f, "maxShootDist", 6f, "bullet", Engine.Prefab(enemyBullet));
+        var rangedEnemy = EnemyPrefab("rangedEnemy", 80);
+        Add<TestEnemyRanged>(rangedEnemy, "rb", rangedEnemy.GetComponent<Rigidbody2D>(), "layerMask", (LayerMask)(1 << Walls),
+            "minShootDist", 3f, "maxShootDist", 7f, "bullet", enemyBullet);
         Add<AIPath>(rangedEnemy);
         Add<AIDestinationSetter>(rangedEnemy);
 

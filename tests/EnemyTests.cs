@@ -9,7 +9,7 @@ public class EnemyTests
 {
     static readonly string[] kinds = { "enemy", "bigEnemy", "smallEnemy", "rangedEnemy" };
 
-    // One enemy of each kind, 8 units from the player on each side.
+    // One enemy of each kind, at the distance from the player on each side.
     static List<Damagable> Surround(float distance)
     {
         Vector2 p = Where(Me);
