@@ -28,7 +28,7 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        internal Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal Vector2 Center => transform.position;
         internal Vector2 Scale => new(System.Math.Abs(transform.lossyScale.x), System.Math.Abs(transform.lossyScale.y));
 
