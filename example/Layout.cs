@@ -17,7 +17,8 @@ public static class Layout
     public const int Player = 6, Enemies = 7, Shield = 8, Pickups = 9, Walls = 10, Attacks = 11;
     public static readonly Vector2 ArenaCentre = new(30, 0);
 
-    // Starts the game afresh, as the player starts it: the prefabs, the scenes, and the first scene loaded.
+    // Starts the game afresh, as the player starts it: the prefabs, the scenes, and the first scene loaded, until
+    // the main menu stands as the player first sees it.
     public static void Boot()
     {
         Engine.Reset();
@@ -26,7 +27,8 @@ public static class Layout
         Engine.AddScene("MainMenu", MainMenu);
         Engine.AddScene("SampleScene", () => SampleScene(prefabs));
         SceneManager.LoadScene("Boot");
-        Engine.Frame();
+        do Engine.Frame();
+        while (GameObject.Find("MainMenu") == null || GameObject.Find("Connecting") != null);
     }
 
     static GameObject Make(string name, int layer = 0, Transform parent = null, float x = 0, float y = 0)

@@ -78,13 +78,15 @@ public static class Program
         Slider health = Find<Slider>("PlayerHealthBar"), charge = Find<Slider>("PlayerChargeBar");
         Line(health == null ? "hud: hidden" : $"hud: health {health.value:F0}/{health.maxValue:F0}, charge {charge.value:F0}/{charge.maxValue:F0}");
         Line($"game {(game.enable ? "on" : "off: the lobby")}");
+        Line($"camera at {(Vector2)Find<Camera>("Main Camera").transform.position}");
         foreach (var p in Object.FindObjectsOfType<PlayerLogic>())
         {
             var wp = p.wp.gameObject;
             var cls = new Behaviour[] { wp.GetComponent<KnightClass>(), wp.GetComponent<RangerClass>(), wp.GetComponent<WizardClass>(), wp.GetComponent<RogueClass>() }
                 .FirstOrDefault(c => c.enabled)?.GetType().Name.Replace("Class", "") ?? "none";
             Line($"{(p.IsOwner ? "player" : "teammate")} at {(Vector2)p.transform.position}: health {p.GetComponent<PlayerDamagable>().health:F0},"
-                + $" charge {p.currentCharge:F0}, class {cls}{(p.stealth ? ", in stealth" : "")}");
+                + $" charge {p.currentCharge:F0}, class {cls}{(p.stealth ? ", in stealth" : "")}"
+                + $"{(p.IsOwner ? $", weapon pointing {(Vector2)wp.transform.up}" : "")}{(wp.GetComponent<KnightClass>().shield.activeSelf ? ", shield up" : "")}");
         }
         foreach (var s in Object.FindObjectsOfType<SpectatorScript>()) Line($"spectator at {(Vector2)s.transform.position} (press r to play again)");
         foreach (var e in Object.FindObjectsOfType<Damagable>())
@@ -93,6 +95,9 @@ public static class Program
                 ?? e.GetComponent<TestEnemyRanged>()?.stuned ?? false;
             Line($"{Name(e)} at {(Vector2)e.transform.position}: health {e.health:F0}/{e.maxHealth:F0}{(stunned ? ", stunned" : "")}");
         }
+        var shots = new Component[][] { Object.FindObjectsOfType<Bullet>(), Object.FindObjectsOfType<EnemyBullet>(), Object.FindObjectsOfType<Fireball>(),
+            Object.FindObjectsOfType<LightningWall>(), Object.FindObjectsOfType<ThrowingDagger>(), Object.FindObjectsOfType<CircleZone>() };
+        foreach (var s in shots.SelectMany(s => s)) Line($"{s.GetType().Name} at {(Vector2)s.transform.position}");
         foreach (var c in Object.FindObjectsOfType<CollectableScript>()) Line($"pickup {Name(c)} at {(Vector2)c.transform.position}");
         foreach (var u in Object.FindObjectsOfType<UpgradesInteractables>()) Line($"pickup {Name(u)} at {(Vector2)u.transform.position}");
         return text.ToString();

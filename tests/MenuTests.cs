@@ -14,8 +14,6 @@ public class MenuTests
     public void BootLoadsTheMainMenuWithTheConnectingPanelHidden()
     {
         Boot();
-        Assert.Equal("Boot", Scene);
-        Do("run 2");
         Assert.Equal("MainMenu", Scene);
         Assert.Null(GameObject.Find("Connecting"));
     }
@@ -24,7 +22,7 @@ public class MenuTests
     public void CreateHostsTheGameAndSpawnsTheOwnedPlayerWithFullBars()
     {
         Boot();
-        Do("run 3", "create", "run 1");
+        Do("create", "run 1");
         Assert.Equal("SampleScene", Scene);
         Do("run 1");
         Assert.Null(GameObject.Find("Menu"));
@@ -40,7 +38,7 @@ public class MenuTests
     public void JoinWithNoHostFailsAndCreateWaitsForIt()
     {
         Boot();
-        Do("run 3", "ip localhost");
+        Do("ip localhost");
         Assert.Equal("localhost", NetworkManager.Singleton.GetComponent<UnityTransport>().ConnectionData.Address);
         Do("join");
         Assert.NotNull(GameObject.Find("Connecting"));
@@ -60,7 +58,7 @@ public class MenuTests
         Boot();
         int quits = 0;
         Application.quitting += () => quits++;
-        Do("run 3", "exit");
+        Do("exit");
         Assert.Equal(1, quits);
         Do("create", "run 2", "exit");
         Assert.Equal(2, quits);

@@ -34,7 +34,7 @@ static class Play
     public static GameLogic Host()
     {
         Boot();
-        Do("run 3", "create", "run 10");
+        Do("create", "run 10");
         Find<SpawnsManager>("SpawnsManager").debugSpawn = true;
         return Find<GameLogic>("GameLogic");
     }
