@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D moves its object by its velocity each fixed step, colliders that
 // come to overlap send the trigger and collision messages, and rays and circle casts find colliders. Colliders
-// are circles and axis-aligned boxes; bodies are not pushed apart.
+// are circles and axis-aligned boxes. Solid colliders that overlap are then moved apart until they just touch:
+// a body all the way out of a collider without one, two bodies by the share of their masses.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -98,6 +99,24 @@ namespace UnityEngine
             foreach (var pair in current) Notify(pair, contacts.Contains(pair) ? "Stay" : "Enter");
             foreach (var pair in contacts.Where(p => !current.Contains(p))) Notify(pair, "Exit");
             contacts = current;
+            foreach (var (a, b) in current.Where(p => !p.Item1.isTrigger && !p.Item2.isTrigger))
+                if (!a.destroyed && !b.destroyed) Separate(a, b);
+        }
+
+        // Pushes a circle out of the other collider along the direction in which that collider's distance grows.
+        static void Separate(Collider2D a, Collider2D b)
+        {
+            if (a is not CircleCollider2D) (a, b) = (b, a);
+            if (a is not CircleCollider2D circle) return;
+            Vector2 p = circle.Center, dx = new(1e-3f, 0), dy = new(0, 1e-3f);
+            float overlap = circle.Radius - b.Distance(p);
+            if (overlap <= 0) return;
+            Vector2 normal = new Vector2(b.Distance(p + dx) - b.Distance(p - dx), b.Distance(p + dy) - b.Distance(p - dy)).normalized;
+            if (normal.magnitude == 0) normal = new Vector2(0, 1);
+            Rigidbody2D ba = a.attachedRigidbody, bb = b.attachedRigidbody;
+            float share = ba is null ? 0 : bb is null ? 1 : bb.mass / (ba.mass + bb.mass);
+            if (ba is not null) ba.transform.position += (Vector3)(normal * overlap * share);
+            if (bb is not null) bb.transform.position -= (Vector3)(normal * overlap * (1 - share));
         }
 
         static void Notify((Collider2D a, Collider2D b) pair, string phase)
