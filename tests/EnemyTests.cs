@@ -44,7 +44,12 @@ public class EnemyTests
     [Fact]
     public void EnemiesGoForThePlayerHurtItOnContactAndRangedOnesKeepTheirDistanceAndShoot()
     {
-        Arena();
+        Host();
+        var early = Enemy("smallEnemy", 0, 10);
+        Do("run 20");
+        Assert.Equal(new Vector2(0, 10), Where(early));
+        WalkTo(0, -2.5f);
+        Do("hold s", "run 10", "release s");
         var enemies = Surround(5.5f);
         var distances = Moves(enemies, 100).Select((_, i) => (Where(enemies[i]) - Where(Me)).magnitude).ToArray();
         Assert.True(distances[0] < 1.5f && distances[1] < 2, string.Join(" ", distances));
@@ -52,6 +57,7 @@ public class EnemyTests
         Assert.Equal(5.5f, distances[3], 1);
         Assert.True(Me.GetComponent<PlayerDamagable>().health < 100);
         Assert.NotEmpty(Object.FindObjectsOfType<EnemyBullet>());
+        Assert.True((Where(early) - new Vector2(0, 10)).magnitude > 1);
     }
 
     [Fact]

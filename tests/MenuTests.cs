@@ -1,3 +1,4 @@
+using System.Reflection;
 using Unity.Netcode;
 using Unity.Netcode.Transports.UTP;
 using UnityEngine;
@@ -5,6 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Play;
+using Object = UnityEngine.Object;
 
 public class MenuTests
 {
@@ -74,8 +76,10 @@ public class MenuTests
         Assert.Null(GameObject.Find("Menu"));
         Do("check");
         Assert.Contains("Check", Log);
-        Do("disconnect", "run 1");
+        Do("disconnect", "run 2");
         Assert.Equal("MainMenu", Scene);
         Assert.False(NetworkManager.Singleton.IsListening);
+        var handlers = (System.Delegate)typeof(NetworkManager).GetField("OnClientDisconnectCallback", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NetworkManager.Singleton);
+        Assert.All(handlers.GetInvocationList(), handler => Assert.True((Object)handler.Target != null));
     }
 }

@@ -53,6 +53,13 @@ public class GameLogic : NetworkBehaviour
             players = NetworkManager.ConnectedClientsList.Count;
     }
 
+    public override void OnDestroy()
+    {
+        if (NetworkManager != null)
+            NetworkManager.OnClientDisconnectCallback -= ConnectionBad;
+        base.OnDestroy();
+    }
+
     public override void OnNetworkSpawn()
     {
         if (playerPrefab == null) return;

@@ -45,6 +45,16 @@ public class MainMenu : NetworkBehaviour
         NetworkManager.Singleton.OnClientConnectedCallback += ClientConnected;
     }
 
+    public override void OnDestroy()
+    {
+        if (NetworkManager.Singleton != null)
+        {
+            NetworkManager.Singleton.OnClientDisconnectCallback -= HandleClientDisconnected;
+            NetworkManager.Singleton.OnClientConnectedCallback -= ClientConnected;
+        }
+        base.OnDestroy();
+    }
+
     private void ClientConnected(ulong clientId)
     {
         connected=true;

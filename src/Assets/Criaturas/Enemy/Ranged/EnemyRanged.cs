@@ -30,6 +30,11 @@ public class EnemyRanged : NetworkBehaviour
         playersList = gameLogic.GetComponent<GameLogic>().playerList;
     }
 
+    void Update()
+    {
+        enable = gameLogic.enable;
+    }
+
     void FixedUpdate()
     {
         curentShootTime += Time.deltaTime;
