@@ -48,8 +48,7 @@ public class EnemyTests
         var early = Enemy("smallEnemy", 0, 10);
         Do("run 20");
         Assert.Equal(new Vector2(0, 10), Where(early));
-        WalkTo(0, -2.5f);
-        Do("hold s", "run 10", "release s");
+        Teleport();
         var enemies = Surround(5.5f);
         var distances = Moves(enemies, 100).Select((_, i) => (Where(enemies[i]) - Where(Me)).magnitude).ToArray();
         Assert.True(distances[0] < 1.5f && distances[1] < 2, string.Join(" ", distances));

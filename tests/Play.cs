@@ -39,14 +39,20 @@ static class Play
         return Find<GameLogic>("GameLogic");
     }
 
-    // Takes the class, if any, then steps into the teleport zone: the game starts and the player stands in the arena.
+    // Takes the class, if any, then steps into the teleport zone.
     public static GameLogic Arena(string className = null)
     {
         var game = Host();
         if (className != null) Become(className);
+        Teleport();
+        return game;
+    }
+
+    // Steps into the teleport zone: the game starts and the player stands in the arena.
+    public static void Teleport()
+    {
         WalkTo(0, -2.5f);
         Do("hold s", "run 10", "release s");
-        return game;
     }
 
     // Walks the player with W/A/S/D until it stands at (x, y).
