@@ -7,6 +7,6 @@ public class BloodScript : MonoBehaviour {
     private float elapsedTime;
     void FixedUpdate() {
         elapsedTime += Time.deltaTime;
-        GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f - (elapsedTime / (60)));
+        GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f - (elapsedTime / 60));
     }
 }

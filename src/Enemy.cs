@@ -26,7 +26,7 @@ public class Enemy : NetworkBehaviour
     {
         gameLogic = GameObject.Find("GameLogic").GetComponent<GameLogic>();
         enable = gameLogic.enable;
-        playersList = gameLogic.GetComponent<GameLogic>().playerList;
+        playersList = gameLogic.playerList;
     }
 
     // Update is called once per frame

@@ -61,7 +61,7 @@ public class WizardClass : NetworkBehaviour
         curentSpecialAttackTime = 0;
         transform.parent.GetComponent<PlayerLogic>().ConsumeCharge(20);
         GameObject.Find("Main Camera").GetComponent<AudioSource>().PlayOneShot(shotAudio, 0.04f);
-        GameObject specAtk = Instantiate(lightningWall, (Vector2)transform.position + (rotationG.normalized), transform.rotation) as GameObject;
+        GameObject specAtk = Instantiate(lightningWall, (Vector2)transform.position + (rotationG.normalized), transform.rotation);
         specAtk.GetComponent<LightningWall>().damage = specialDamage * transform.parent.GetComponent<PlayerLogic>().damageBoost;
         specAtk.GetComponent<Rigidbody2D>().velocity = rotationG.normalized * 15f;
     }
@@ -84,7 +84,7 @@ public class WizardClass : NetworkBehaviour
         this.rotationG = rotationG;
         if (!charging)
         {
-            chargable = Instantiate(fireball, (Vector2)transform.position + (rotationG.normalized), transform.rotation, transform) as GameObject;
+            chargable = Instantiate(fireball, (Vector2)transform.position + (rotationG.normalized), transform.rotation, transform);
             chargable.GetComponent<Fireball>().charging = true;
             chargable.GetComponent<Collider2D>().enabled = false;
             originalScale = chargable.transform.localScale;

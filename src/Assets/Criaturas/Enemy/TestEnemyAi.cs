@@ -21,7 +21,7 @@ public class TestEnemyAi : NetworkBehaviour
     {
         gameLogic = GameObject.Find("GameLogic").GetComponent<GameLogic>();
         enable = gameLogic.enable;
-        playersList = gameLogic.GetComponent<GameLogic>().playerList;
+        playersList = gameLogic.playerList;
     }
     private void Update()
     {

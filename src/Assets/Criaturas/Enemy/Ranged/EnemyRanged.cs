@@ -27,7 +27,7 @@ public class EnemyRanged : NetworkBehaviour
     {
         gameLogic = GameObject.Find("GameLogic").GetComponent<GameLogic>();
         enable = gameLogic.enable;
-        playersList = gameLogic.GetComponent<GameLogic>().playerList;
+        playersList = gameLogic.playerList;
     }
 
     void Update()
