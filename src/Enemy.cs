@@ -82,11 +82,11 @@ public class Enemy : NetworkBehaviour
 
         //Player speed multiplier
         Vector2 huntedSpeed = hunted.GetComponent<Rigidbody2D>().velocity;
-        Vector2 direction1 = playerDirection + (huntedSpeed * 0.2f);
-        float angle = Mathf.Atan2(direction1.y,direction1.x) * Mathf.Rad2Deg- 90f;
+        Vector2 targetPosition = playerDirection + (huntedSpeed * 0.2f);
+        float angle = Mathf.Atan2(targetPosition.y,targetPosition.x) * Mathf.Rad2Deg- 90f;
         transform.rotation = Quaternion.Euler(0f, 0f, angle);
 
-        rb.velocity = direction1.normalized * speed;
+        rb.velocity = targetPosition.normalized * speed;
     }
 
     void OnCollisionStay2D(Collision2D collision)

@@ -62,10 +62,10 @@ public class RogueClass : NetworkBehaviour
         GameObject.Find("Main Camera").GetComponent<AudioSource>().PlayOneShot(throwAudio, 0.07f);
         curentShootTime = 0;
 
-        var test = Instantiate(throwingDagger, (Vector2)transform.position + rotationG.normalized, transform.rotation);
-        test.GetComponent<ThrowingDagger>().damage = damage;
-        test.GetComponent<ThrowingDagger>().specialDamage = specialDamage * transform.parent.GetComponent<PlayerLogic>().damageBoost;
-        test.GetComponent<Rigidbody2D>().velocity = rotationG.normalized * 12;
+        var dagger = Instantiate(throwingDagger, (Vector2)transform.position + rotationG.normalized, transform.rotation);
+        dagger.GetComponent<ThrowingDagger>().damage = damage;
+        dagger.GetComponent<ThrowingDagger>().specialDamage = specialDamage * transform.parent.GetComponent<PlayerLogic>().damageBoost;
+        dagger.GetComponent<Rigidbody2D>().velocity = rotationG.normalized * 12;
         ShootServerRpc(rotationG);
     }
 
@@ -84,9 +84,9 @@ public class RogueClass : NetworkBehaviour
         }
 
         AudioSource.PlayClipAtPoint(throwAudio, transform.position, 0.25f);
-        var test = Instantiate(throwingDagger, (Vector2)transform.position + rotationG.normalized, transform.rotation);
-        test.GetComponent<ThrowingDagger>().FakeBullet = true;
-        test.GetComponent<Rigidbody2D>().velocity = rotationG.normalized * 12;
+        var dagger = Instantiate(throwingDagger, (Vector2)transform.position + rotationG.normalized, transform.rotation);
+        dagger.GetComponent<ThrowingDagger>().FakeBullet = true;
+        dagger.GetComponent<Rigidbody2D>().velocity = rotationG.normalized * 12;
         
     }
 
